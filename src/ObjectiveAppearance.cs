@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// Switches the objective sprite colour between waiting states and drives a radial fill for the
+/// delay indicator.
+/// </summary>
+public class ObjectiveAppearance : MonoBehaviour
+{
+    [SerializeField] private Color _waitPatientColor = Color.black;
+    [SerializeField] private Color _waitDelayColor = Color.black;
+    private Color _initialColor = Color.black;
+
+    [SerializeField]
+    [Tooltip("The sprite renderer handling the delay indicator.")]
+    private SpriteRenderer _delay;
+
+
+    private void Awake()
+    {
+        // The colour is read before any SetWait call so ResetToDefault can bring it back.
+        _initialColor = GetComponent<SpriteRenderer>().material.color;
+        SetDelayProgress(0.0f);
+    }
+
+    public void SetDelayProgress(float progress)
+    {
+        // A new material is built on every call so the change does not touch the shared source
+        // material; the "_Arc1" angle goes from 360 at progress 0 down to 0 at progress 1, e.g.
+        // 0.25 gives 270.
+        Material delayRendererMaterial = new Material(_delay.material);
+        delayRendererMaterial.name = "RadialFill (modified)";
+        delayRendererMaterial.SetFloat("_Arc1", (1.0f - progress) * (float)360);
+        _delay.material = delayRendererMaterial;
+    }
+
+    public void SetWaitDelay()
+    {
+        GetComponent<SpriteRenderer>().color = _waitDelayColor;
+    }
+
+    public void SetWaitPatient() 
+    {
+        GetComponent<SpriteRenderer>().color = _waitPatientColor;
+    }
+
+    public void ResetToDefault()
+    {
+        GetComponent<SpriteRenderer>().color = _initialColor;
+    }
+
+}
