@@ -129,8 +129,8 @@ public class DirectionSelector : MonoBehaviour
             int plus = 0;
             // Counter-clockwise starts at 8, which modulo 8 is front, then walks 7, 6 … so front
             // is always first when selected.
-            int directionIdxLoop = Variables.OrderMode == OrderMode.ClockWise ? 0 : 8;
-            int loopStep = Variables.OrderMode == OrderMode.ClockWise ? 1 : -1;
+            int directionIdxLoop = Variables.OrderMode == OrderMode.OrderedCW ? 0 : 8;
+            int loopStep = Variables.OrderMode == OrderMode.OrderedCW ? 1 : -1;
 
             for (int directionIdx = 0; directionIdx < 8; directionIdx++)
             {

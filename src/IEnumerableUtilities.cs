@@ -92,6 +92,18 @@ public static class IEnumerableUtilities
     }
 
 
+    /// <summary>
+    /// Shuffles the list in place (Fisher-Yates), drawing from UnityEngine.Random.
+    /// </summary>
+    public static void Shuffle<T>(this IList<T> list)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            (list[i], list[j]) = (list[j], list[i]);
+        }
+    }
+
     public static void WriteInFile(this IEnumerable<Vector2> valueRecords, string filename)
     {
         List<string> lines = new List<string>();

@@ -60,7 +60,7 @@ public class MenuGUIBehaviour : MonoBehaviour
     }
 
     /// <summary>
-    /// Fields are parsed every frame; unreadable text sets age to 0 and taille to 165.
+    /// Fields are parsed every frame; unreadable text sets age to 0 and the patient height to 165.
     /// </summary>
     private void Update()
     {
@@ -75,11 +75,11 @@ public class MenuGUIBehaviour : MonoBehaviour
 
         try
         {
-            Variables.taille = int.Parse(taille.text);
+            Variables.PatientHeight = int.Parse(taille.text);
         }
         catch (Exception)
         {
-            Variables.taille = 165;
+            Variables.PatientHeight = 165;
         }
     }
 

@@ -336,9 +336,17 @@ public class ResultsSetter : MonoBehaviour
 
   private void Start()
   {
-    // The norm charts and the reference ellipse start with this age group until Use is called
-    // again.
-    Use(NormativeRange.From20To39);
+    // The norm charts and the reference ellipse start with the age group of the age typed in the
+    // menu, 20–39 for any age outside the norms.
+    Use(NormativeRangeOf(Variables.age));
+  }
+
+  private static NormativeRange NormativeRangeOf(int age)
+  {
+    if (40 <= age && age <= 59) return NormativeRange.From40To59;
+    if (60 <= age && age <= 69) return NormativeRange.From60To69;
+    if (70 <= age && age <= 79) return NormativeRange.From70To79;
+    return NormativeRange.From20To39;
   }
 
   /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using Sessions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -299,7 +300,7 @@ public class TrialsHandler : MonoBehaviour
 
         List<Vector2> ConvertDatas(List<LOS.VelocityRecord> beforeSpawnVelocityRecords, List<LOS.VelocityRecord> afterSpawnVelocityRecords)
         {
-            return beforeSpawnVelocityRecords.Concat(afterSpawnVelocityRecords).Select(r => new Vector2(r.time - Instance._objectiveTime, r.value)).ToList();
+            return beforeSpawnVelocityRecords.Concat(afterSpawnVelocityRecords).Select(r => new Vector2(r.time - Instance._objectiveTime, r.velocity)).ToList();
         }
 
         public void OnConfirmButtonClicked(float selection)

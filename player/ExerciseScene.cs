@@ -1,0 +1,4 @@
+public static class ExerciseScene
+{
+    public static void Build() { }
+}
