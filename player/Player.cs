@@ -24,6 +24,7 @@ public static class Player
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Load("menu");
+        Frame();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -178,7 +179,7 @@ public static class Player
         {
             string state = string.Join(", ", o.GetComponents<Component>().Select(Describe).Where(d => d != null));
             text.AppendLine($"{new string(' ', depth * 2)}{o.name}{(o.activeSelf ? "" : " (inactive)")}{(state == "" ? "" : ": " + state)}");
-            if (o.activeSelf)
+            if (o.activeSelf || depth == 0)
                 foreach (Transform child in o.transform) Print(child.gameObject, depth + 1);
         }
         IEnumerable<GameObject> roots = name == null ? Engine.Objects.Where(o => o.transform.parent == null) : new[] { FindAny(name) }.Where(o => o != null);
