@@ -69,13 +69,13 @@ public static class Player
             Frame();
     }
 
-    /// <summary>The object of that name, active in the hierarchy, in hierarchy order.</summary>
-    public static GameObject Find(string name) => All(activeOnly: true).FirstOrDefault(o => o.name == name);
+    /// <summary>The object of that name (or path of names, `Popup/Root`), active in the hierarchy, in hierarchy order.</summary>
+    public static GameObject Find(string name) => Find(name, activeOnly: true);
 
-    /// <summary>The object of that name, active or not.</summary>
-    public static GameObject FindAny(string name) => All(activeOnly: false).FirstOrDefault(o => o.name == name);
+    /// <summary>The object of that name or path, active or not.</summary>
+    public static GameObject FindAny(string name) => Find(name, activeOnly: false);
 
-    private static IEnumerable<GameObject> All(bool activeOnly)
+    private static GameObject Find(string path, bool activeOnly)
     {
         IEnumerable<GameObject> Walk(Transform t)
         {
@@ -84,7 +84,15 @@ public static class Player
             foreach (Transform child in t)
                 foreach (GameObject o in Walk(child)) yield return o;
         }
-        return Engine.Objects.Where(o => o.transform.parent == null).SelectMany(o => Walk(o.transform));
+        IEnumerable<GameObject> scope = Engine.Objects.Where(o => o.transform.parent == null).SelectMany(o => Walk(o.transform));
+        GameObject found = null;
+        foreach (string name in path.Split('/'))
+        {
+            found = scope.FirstOrDefault(o => o.name == name);
+            if (found == null) return null;
+            scope = found.transform.Cast<Transform>().SelectMany(Walk);
+        }
+        return found;
     }
 
     /// <summary>Carries out one command line; false once the application has quit.</summary>
