@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ResultsTests : SceneTest, IDisposable
+{
+    private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
+    private readonly string _home = Environment.GetEnvironmentVariable("HOME");
+    private readonly string _directory = Directory.GetCurrentDirectory();
+
+    public ResultsTests()
+    {
+        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(_folder, "Data"));
+        Environment.SetEnvironmentVariable("HOME", _folder);
+        Directory.CreateDirectory(Path.Combine(_folder, "Pictures"));
+        Directory.SetCurrentDirectory(_folder);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
+        Environment.SetEnvironmentVariable("HOME", _home);
+        Directory.SetCurrentDirectory(_directory);
+    }
+
+    private static float[] Values(string chart) => Enumerable.Range(0, 5).Select(Get<BarChart>(chart).GetValueAt).ToArray();
+    private static string[] Children(string name) => Find(name).transform.Cast<Transform>().Select(t => t.name).ToArray();
+
+    [Fact]
+    public void EachDirectionFillsTheTableChartsCompositesAndFinallyTheEllipses()
+    {
+        // With the launcher: every image, the ellipses too once unlocked, goes to its folder as a hidden result.
+        File.WriteAllText(Path.Combine(_folder, "gp.lock"), "");
+        StartExercise("type Age 65", "click AutovalidationToggle");
+        Assert.Equal(new[] { 1.47f, 1.47f, 1.47f, 1.47f, 1.47f }, Values("ReactionTimeNorm"));
+        Assert.False(Get<Button>("ShowResultsButton").interactable);
+        Run("click BeginButton");
+        float[] fractions = { 0.8f, 0.9f, 0.8f, 0.9f, 0.8f, 0.9f, 0.8f, 0.9f };
+        for (int i = 0; i < 4; i++) Attempt(fractions[i]);
+        Assert.Equal("80", TextOf("Row Right/Column MaxExcursion"));
+        Assert.Matches(@"^\d+\.\d\d$", TextOf("Row Right/Column MeanVelocity"));
+        Assert.Equal(80f, Get<BarChart>("MaxPointExcursion").GetValueAt(2), 0);
+        Assert.Equal(90f, Get<BarChart>("EndPointExcursion").maximumOverrideVal, 0);
+        Assert.Matches(@"^\d+$", TextOf("CompositeMaxExcursionText Right"));
+        Assert.Equal("-", TextOf("CompositeMaxExcursionText Front"));
+        Assert.True(Get<Button>("ShowResultsButton").interactable);
+        Assert.True(Get<ToggleLock>("EllipsesTab").Toggled);
+
+        for (int i = 4; i < 8; i++) Attempt(fractions[i]);
+        Assert.True(WaitFor(() => TextOf("StateStatus") == "TEST COMPLETE", 1));
+        Assert.Matches(@"^\d+$", TextOf("CompositeMaxExcursionText Mean"));
+        Assert.Equal(361, Get<LineRenderer>("PatientEllipse").positionCount);
+        Assert.False(Get<ToggleLock>("EllipsesTab").Toggled);
+        Assert.True(Get<Toggle>("EllipsesTab").interactable);
+        // Reaction times under the norm, excursions over it.
+        Run("click CompositesTab");
+        Assert.True(Active("Composites") && !Active("Graphs"));
+        Assert.All(Children("ReactionTimeComposite/CenterArea").Where(n => n.Contains("Norm")), n => Assert.Equal("BelowNormBarPrefab(Clone)", n));
+        Assert.All(Children("MaxPointExcursionComposite/CenterArea").Where(n => n.Contains("Norm")), n => Assert.Equal("AboveNormBarPrefab(Clone)", n));
+
+        Run("click CircleButton Back");
+        Assert.True(Active("BeforeSpawnLine Back") && Active("AfterSpawnLine Back") && !Active("AfterSpawnLine Front"));
+        Assert.True(Get<LineRenderer>("AfterSpawnLine Back").positionCount > 100);
+        Run("click AllButton");
+        Assert.True(Active("AfterSpawnLine Front") && Active("AfterSpawnLine Back"));
+
+        Run("click StatokinesigramTab", "wait 0.1");
+        Texture snapshot = Get<RawImage>("TextureContainer").texture;
+        Assert.Equal(512, snapshot.width);
+        Run("click CircleButton Left", "click RedoButton");
+        Attempt(0.5f);
+        Run("click ShowResultsButton", "wait 0.1");
+        Assert.NotSame(snapshot, Get<RawImage>("TextureContainer").texture);
+
+        Run("quit");
+        Assert.True(Application.hasQuit);
+        string[] images = Directory.GetFiles(Path.Combine(_folder, "C:", "Users", Environment.UserName, "AppData", "LocalLow", "Solvira", "GPData", "Images"));
+        Assert.Equal(5, images.Length);
+        JToken results = JArray.Parse(File.ReadAllText(CommunicationManagerHandler.OutputFile))[0]["Parameters"];
+        Assert.Equal(images.Select(Path.GetFileName).OrderBy(f => f), results.Select(p => (string)p["Value"]).OrderBy(f => f));
+        Assert.Contains(results, p => (string)p["Name"]["English"] == "Ellipses" && !(bool)p["Visible"]);
+    }
+
+    [Fact]
+    public void TheChartAxisRoundsUpToWholeSteps()
+    {
+        Player.Load("exercise");
+        var chart = Get<BarChart>("MaxPointExcursion");
+        string Axis() => string.Join(" ", Find("MaxPointExcursion/LeftArea").transform.Cast<Transform>().Select(t => t.GetComponent<Text>().text));
+        Assert.Equal("0.0 0.2 0.4 0.6 0.8 1.0", Axis());
+        chart.SetValueAt(3, 8);
+        Assert.Equal("0.0 1.0 2.0 3.0 4.0 5.0 6.0 7.0 8.0", Axis());
+        chart.SetValueAt(3, 8.5f);
+        Assert.Equal("0.0 2.0 4.0 6.0 8.0 10.0", Axis());
+        chart.SetValueAt(3, 87.39f);
+        Assert.Equal("0.0 20.0 40.0 60.0 80.0 100.0", Axis());
+    }
+
+    [Fact]
+    public void QuittingSavesTheResultImagesOnceAndPutsTheMovesViewBack()
+    {
+        StartExercise();
+        Run("click BeginButton");
+        Attempt();
+        Run("click ValidateButton", "click CircleButton Front");
+        var output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        Run("key Escape", "quit");
+        Console.SetOut(console);
+        Assert.True(Application.hasQuit);
+        Assert.Single(output.ToString().Split('\n'), l => l.StartsWith("Results images saved"));
+
+        string[] files = Directory.GetFiles(Path.Combine(_folder, "Pictures", "Solvira", "Images LOS"), "*.png", SearchOption.AllDirectories).Select(Path.GetFileName).ToArray();
+        Assert.Equal(new[] { "Composite graphs", "Graphs", "LOS area", "Tabular" }, files.Select(f => Path.GetFileNameWithoutExtension(f).Split('_')[2]).OrderBy(f => f));
+        Assert.Equal(0, Get<CircleButtons>("CircleButtons").direction);
+    }
+}
