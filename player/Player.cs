@@ -35,15 +35,16 @@ public static class Player
 
     public static void Load(string scene)
     {
+        Action build = scene switch
+        {
+            "menu" => MenuScene.Build,
+            "exercise" => ExerciseScene.Build,
+            "files" => FilesScene.Build,
+            _ => throw new ArgumentException($"No scene named '{scene}' (menu, exercise, files)."),
+        };
         Engine.DestroyScene();
         Engine.BeginLoad();
-        switch (scene)
-        {
-            case "menu": MenuScene.Build(); break;
-            case "exercise": ExerciseScene.Build(); break;
-            case "files": FilesScene.Build(); break;
-            default: Engine.EndLoad(); throw new ArgumentException($"No scene named '{scene}' (menu, exercise, files).");
-        }
+        build();
         Engine.EndLoad();
         CurrentScene = scene;
         Console.WriteLine($"Scene '{scene}' loaded.");
@@ -101,8 +102,20 @@ public static class Player
         string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || words[0].StartsWith("#"))
             return true;
-        string rest = string.Join(' ', words.Skip(1));
-        switch (words[0])
+        try
+        {
+            return Execute(words[0], string.Join(' ', words.Skip(1)), words);
+        }
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+        {
+            Console.WriteLine(e.Message);
+            return true;
+        }
+    }
+
+    private static bool Execute(string command, string rest, string[] words)
+    {
+        switch (command)
         {
             case "load":
                 Load(rest);
@@ -125,7 +138,10 @@ public static class Player
                 Frame();
                 break;
             case "platform":
-                StaticVR_Manager.Input.Feed(words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray());
+                float[] weights = words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+                if (weights.Length != 8)
+                    throw new FormatException("platform takes eight weights: LFL LFR LRL LRR RFL RFR RRL RRR.");
+                StaticVR_Manager.Input.Feed(weights);
                 Frame();
                 break;
             case "wait":
@@ -143,7 +159,7 @@ public static class Player
                 }
                 return !Application.hasQuit;
             default:
-                Console.WriteLine($"Unknown command '{words[0]}': load, click, hover, leave, type, key, platform, wait, show, quit.");
+                Console.WriteLine($"Unknown command '{command}': load, click, hover, leave, type, key, platform, wait, show, quit.");
                 break;
         }
         return !Application.hasQuit;
