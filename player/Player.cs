@@ -153,10 +153,7 @@ public static class Player
             case "quit":
                 Application.Quit();
                 for (int i = 0; i < 600 && !Application.hasQuit; i++)
-                {
                     Frame();
-                    if (!Application.hasQuit) Application.Quit();
-                }
                 return !Application.hasQuit;
             default:
                 Console.WriteLine($"Unknown command '{command}': load, click, hover, leave, type, key, platform, wait, show, quit.");

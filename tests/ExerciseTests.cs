@@ -177,10 +177,20 @@ public class ExerciseTests : SceneTest
         Assert.Equal("HOLD STILL IN THE CENTRE", TextOf("StateStatus"));
         Assert.Equal("-", TextOf("Row Front/Column ReactionTime"));
 
-        Attempt(delay: 0.05f);
-        Run("click GraphPopup/Root/ConfirmButton", "wait 0.1");
+        // A first move at once, a second one 3 s later: the earliest starts selected, a click in the middle
+        // of the curve selects the nearest, the second.
+        Assert.True(WaitFor(() => TextOf("StateStatus") == "PATIENT ATTEMPT"));
+        Run("wait 0.05");
+        Lean(ObjectivePosition("Front") * 0.3f);
+        Run("wait 3");
+        Lean(ObjectivePosition("Front") * 0.8f);
+        Assert.True(WaitFor(() => Active("GraphPopup/Root"), 5));
+        Lean(Vector2.zero);
+        Image[] markers = Find("Graph").transform.Cast<Transform>().Where(t => t.name == "CandidatePrefab(Clone)").Select(t => t.GetComponent<Image>()).ToArray();
+        Assert.Equal(new[] { new Color(0.5f, 0.5f, 0.5f), new Color(0.9f, 0.3f, 0.3f) }, markers.Select(m => m.color));
+        Run("click GraphArea", "click GraphPopup/Root/ConfirmButton", "wait 0.1");
         Assert.Equal("VALIDATION", TextOf("StateStatus"));
-        Assert.InRange(float.Parse(TextOf("Row Front/Column ReactionTime"), System.Globalization.CultureInfo.InvariantCulture), 0.03f, 0.12f);
+        Assert.InRange(float.Parse(TextOf("Row Front/Column ReactionTime"), System.Globalization.CultureInfo.InvariantCulture), 3f, 3.2f);
     }
 
     [Fact]
