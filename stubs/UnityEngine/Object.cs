@@ -161,8 +161,6 @@ namespace UnityEngine
             if (coroutine != null) coroutine.done = true;
         }
 
-        public void StopAllCoroutines() => Engine.coroutines.Where(c => c.owner == this).ToList().ForEach(c => c.done = true);
-
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
     }
 

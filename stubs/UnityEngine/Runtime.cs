@@ -11,13 +11,12 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
-        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
 
         /// <summary>Fed by the player: the key is down during the next frame.</summary>
         public static void PressKey(KeyCode key) => _down.Add(key);
-        public static void SetAxis(string axisName, float value) => _axes[axisName] = value;
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
-        public static float GetAxis(string axisName) => _axes.TryGetValue(axisName, out float v) ? v : 0;
+        /// <summary>No gamepad is fed: every axis rests at 0.</summary>
+        public static float GetAxis(string axisName) => 0;
         internal static void EndFrame() => _down.Clear();
     }
 
@@ -46,7 +45,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
     }

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
     {
         protected readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() => listeners.Clear();
-        public int listenerCount => listeners.Count;
         protected IEnumerable<T> Snapshot<T>() => listeners.ToList().Cast<T>();
     }
 
