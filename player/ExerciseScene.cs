@@ -55,7 +55,7 @@ public static class ExerciseScene
             ("_indicatorInitialColor", new Color(1f, 0.6f, 0f, 0f)), ("_indicatorFinalColor", new Color(1f, 0.6f, 0f)));
         GameObject recorderObject = Node("Recorder", losArea.transform, ui: false);
         List<LineRenderer> Lines(string name) => _directions.Select(d => Add<LineRenderer>(Node(name + " " + d, recorderObject.transform, active: false, ui: false))).ToList();
-        var recorder = Add<Recorder>(recorderObject, ("_tracked", patientObject.transform), ("_beforeSpawnRenderers", Lines("BeforeSpawnLine")), ("_afterSpawnRenderers", Lines("AfterSpawnLine")));
+        var recorder = Add<Recorder>(recorderObject, ("_tracked", patientObject.transform), ("_beforeSpawnRenderers", Lines("BeforeSpawnRenderer")), ("_afterSpawnRenderers", Lines("AfterSpawnRenderer")));
         GameObject directionIndicator = Node("DirectionIndicator", losArea.transform, active: false, ui: false);
         Add<SpriteRenderer>(directionIndicator).sprite = sprite;
         GameObject holdStill = Label("HoldStillIndicator", canvas, "Hold still", active: false).gameObject;
@@ -68,7 +68,7 @@ public static class ExerciseScene
         ((RectTransform)fill.transform).anchorMin = Vector2.zero;
         var progress = Add<ProgressBar>(progressObject, ("_fill", fill.transform));
 
-        GameObject validateRedo = Node("ValidateRedo", canvas, active: false);
+        GameObject validateRedo = Node("ValidateRedoReveal", canvas, active: false);
         Button validate = Button("ValidateButton", validateRedo.transform, "Validate");
         Button redo = Button("RedoButton", validateRedo.transform, "Redo");
         var validateRedoReveal = Add<RevealEffect>(validateRedo, ("_rootElement", validateRedo.transform));
@@ -179,7 +179,7 @@ public static class ExerciseScene
         var selections = new List<GameObject>();
         for (int i = 0; i < 8; i++)
         {
-            Button button = Button("CircleButton " + _directions[i], root.transform, _shortDirections[i]);
+            Button button = Button("Button " + _directions[i], root.transform, _shortDirections[i]);
             button.interactable = false;
             buttons.Add(button.gameObject);
             selections.Add(Node("ButtonSelection " + _directions[i], button.transform, active: false));
@@ -195,7 +195,7 @@ public static class ExerciseScene
     private static Popup BuildPopup(Transform canvas)
     {
         GameObject popup = Node("Popup", canvas);
-        GameObject root = Node("Root", popup.transform);
+        GameObject root = Node("RootElement", popup.transform);
         return Add<Popup>(popup,
             ("_rootElement", root), ("_barColor", Add<Image>(Node("BarColor", root.transform))),
             ("_titleText", Label("TitleText", root.transform)), ("_contentText", Label("ContentText", root.transform)),

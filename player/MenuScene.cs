@@ -74,7 +74,7 @@ public static class MenuScene
     {
         GameObject go = Node(name, parent);
         return Add<CustomToggle>(go,
-            ("_toggleBackground", Add<Image>(Node("Background", go.transform))),
+            ("_toggleBackground", Add<Image>(Node("ToggleBackground", go.transform))),
             ("_tick", Add<Image>(Node("Tick", go.transform))),
             ("_graphics", new List<Graphic> { Label("Label", go.transform, label) }),
             ("_toggled", toggled),

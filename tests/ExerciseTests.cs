@@ -98,7 +98,7 @@ public class ExerciseTests : SceneTest
         Run("click ValidateButton", "wait 1.1");
         Assert.Equal("DIRECTION INDICATION", TextOf("StateStatus"));
         Assert.Equal("FrontLeft", CurrentDirection());
-        Assert.Equal(new Color(0.3f, 0.8f, 0.3f), Get<Image>("CircleButton Front").color);
+        Assert.Equal(new Color(0.3f, 0.8f, 0.3f), Get<Image>("Button Front").color);
     }
 
     [Fact]
@@ -109,7 +109,7 @@ public class ExerciseTests : SceneTest
         Attempt();
         Run("click ValidateButton");
         Assert.Equal("FrontRight", Attempt());
-        Run("click CircleButton Front");
+        Run("click Button Front");
         Assert.False(Active("ValidateButton"));
         Assert.True(Active("ValidateAndRedoAnotherButton"));
         Run("click ValidateAndRedoAnotherButton");
@@ -132,7 +132,7 @@ public class ExerciseTests : SceneTest
         Assert.True(Active("EndObject") && Active("FinalResultsButton"));
         Assert.False(Get<Button>("RedoButton").interactable);
 
-        Run("click CircleButton Right");
+        Run("click Button Right");
         Assert.True(Get<Button>("RedoButton").interactable);
         Run("click RedoButton");
         Assert.False(Active("EndObject"));
@@ -146,20 +146,20 @@ public class ExerciseTests : SceneTest
         StartExercise();
         Run("click BeginButton");
         Lean(Vector2.zero, total: 0);
-        Assert.True(Active("Popup/Root"));
+        Assert.True(Active("Popup/RootElement"));
         Assert.Equal("No weight was detected on the platforms.", TextOf("ContentText"));
         Lean(Vector2.zero);
         Run("click ConfirmButton");
-        Assert.False(Active("Popup/Root"));
+        Assert.False(Active("Popup/RootElement"));
         Assert.Equal("HOLD STILL IN THE CENTRE", TextOf("StateStatus"));
 
         Assert.True(WaitFor(() => TextOf("StateStatus") == "PATIENT ATTEMPT"));
         Lean(ObjectivePosition("Front") * 0.1f);
-        Assert.True(WaitFor(() => Active("Popup/Root"), 8.1f));
+        Assert.True(WaitFor(() => Active("Popup/RootElement"), 8.1f));
         Assert.Equal("The patient did not leave the centre.", TextOf("ContentText"));
         Lean(Vector2.zero);
         Run("click ConfirmButton");
-        Assert.Equal(Color.white, Get<Image>("CircleButton Front").color);
+        Assert.Equal(Color.white, Get<Image>("Button Front").color);
         Assert.Equal("HOLD STILL IN THE CENTRE", TextOf("StateStatus"));
         Assert.Equal("Front", Attempt());
     }

@@ -98,11 +98,11 @@ public class MenuTests : SceneTest
         Assert.False(Active("Tooltip"));
 
         Run("click PartialTestToggle", "wait 0.3");
-        Color32 before = Get<Image>("Direction Back/Background").color;
+        Color32 before = Get<Image>("Direction Back/ToggleBackground").color;
         Run("hover Direction Back", "wait 0.3");
-        Assert.NotEqual(before, (Color32)Get<Image>("Direction Back/Background").color);
+        Assert.NotEqual(before, (Color32)Get<Image>("Direction Back/ToggleBackground").color);
         Run("leave Direction Back", "wait 0.3");
-        Assert.Equal(before, (Color32)Get<Image>("Direction Back/Background").color);
+        Assert.Equal(before, (Color32)Get<Image>("Direction Back/ToggleBackground").color);
 
         Player.Load("menu");
         Player.Frame();

@@ -62,16 +62,16 @@ public class ResultsTests : SceneTest, IDisposable
         Assert.All(Children("ReactionTimeComposite/CenterArea").Where(n => n.Contains("Norm")), n => Assert.Equal("BelowNormBarPrefab(Clone)", n));
         Assert.All(Children("MaxPointExcursionComposite/CenterArea").Where(n => n.Contains("Norm")), n => Assert.Equal("AboveNormBarPrefab(Clone)", n));
 
-        Run("click CircleButton Back");
-        Assert.True(Active("BeforeSpawnLine Back") && Active("AfterSpawnLine Back") && !Active("AfterSpawnLine Front"));
-        Assert.True(Get<LineRenderer>("AfterSpawnLine Back").positionCount > 100);
+        Run("click Button Back");
+        Assert.True(Active("BeforeSpawnRenderer Back") && Active("AfterSpawnRenderer Back") && !Active("AfterSpawnRenderer Front"));
+        Assert.True(Get<LineRenderer>("AfterSpawnRenderer Back").positionCount > 100);
         Run("click AllButton");
-        Assert.True(Active("AfterSpawnLine Front") && Active("AfterSpawnLine Back"));
+        Assert.True(Active("AfterSpawnRenderer Front") && Active("AfterSpawnRenderer Back"));
 
         Run("click StatokinesigramTab", "wait 0.1");
         Texture snapshot = Get<RawImage>("TextureContainer").texture;
         Assert.Equal(512, snapshot.width);
-        Run("click CircleButton Left", "click RedoButton");
+        Run("click Button Left", "click RedoButton");
         Attempt(0.5f);
         Run("click ShowResultsButton", "wait 0.1");
         Assert.NotSame(snapshot, Get<RawImage>("TextureContainer").texture);
@@ -106,7 +106,7 @@ public class ResultsTests : SceneTest, IDisposable
         StartExercise();
         Run("click BeginButton");
         Attempt();
-        Run("click ValidateButton", "click CircleButton Front");
+        Run("click ValidateButton", "click Button Front");
         var output = new StringWriter();
         TextWriter console = Console.Out;
         Console.SetOut(output);

@@ -81,7 +81,7 @@ public abstract class SceneTest
     protected static string Attempt(float fraction = 0.8f, float delay = 0.5f)
     {
         Assert.True(WaitFor(() => TextOf("StateStatus") == "PATIENT ATTEMPT"));
-        string direction = Find("StateStatus") == null ? null : CurrentDirection();
+        string direction = CurrentDirection();
         Player.Wait(delay);
         Lean(ObjectivePosition(direction) * fraction);
         Assert.True(WaitFor(() => TextOf("StateStatus") != "PATIENT ATTEMPT"));
@@ -92,5 +92,5 @@ public abstract class SceneTest
     /// <summary>The direction whose circle button shows the attempt in progress.</summary>
     protected static string CurrentDirection() =>
         new[] { "Front", "FrontRight", "Right", "BackRight", "Back", "BackLeft", "Left", "FrontLeft" }
-            .First(d => Get<Image>("CircleButton " + d).color == new Color(1f, 0.6f, 0f));
+            .First(d => Get<Image>("Button " + d).color == new Color(1f, 0.6f, 0f));
 }
