@@ -327,19 +327,19 @@ public static class ExerciseScene
 
     private static void BuildSetupPopups(Transform canvas)
     {
-        WaitingActionPopup Popup(string name, bool shown, out GameObject popup, bool active = true)
+        WaitingActionPopup WaitingPopup(string name, bool shown, out GameObject popup, bool active = true)
         {
             popup = Node(name, canvas, active);
             GameObject root = Node("Root", popup.transform, shown);
             return Add<WaitingActionPopup>(popup, ("_root", root), ("_tickAnimator", Add<Animator>(Node("TickAnimator", root.transform))));
         }
-        Popup("HeightPopup", false, out GameObject height);
+        WaitingPopup("HeightPopup", false, out GameObject height);
         var heightPopup = Add<HeightPopup>(height, ("_heightText", Label("HeightText", height.transform.GetChild(0))));
-        WaitingActionPopup placePatientPopup = Popup("PlacePatient", false, out GameObject placePatientObject);
+        WaitingActionPopup placePatientPopup = WaitingPopup("PlacePatient", false, out GameObject placePatientObject);
         var placePatient = Add<PlacePatient>(placePatientObject, ("_heightPopup", heightPopup));
-        Popup("ScalePlatformToZero", true, out GameObject scale, active: false);
+        WaitingPopup("ScalePlatformToZero", true, out GameObject scale, active: false);
         Add<ScalePlatformToZero>(scale, ("_placePatientPopup", placePatientPopup), ("_placePatient", placePatient));
-        Popup("WaitingPlatforms", true, out GameObject waiting);
+        WaitingPopup("WaitingPlatforms", true, out GameObject waiting);
         Transform tareButtons = Node("TareButtons", canvas).transform;
         var tares = new List<Button> { Button("TareButton 0", tareButtons, "Tare", () => scale.SetActive(true)), Button("TareButton 1", tareButtons, "Tare", () => scale.SetActive(true)) };
         Add<WaitingPlatforms>(waiting, ("_tareButtons", tares), ("_placePatientPopup", placePatientPopup));

@@ -13,6 +13,7 @@ public class Graph : MonoBehaviour
     private LineRenderer _curve = default;
 
     private List<Vector2> _datas = new List<Vector2>();
+    private Vector2 _min, _max;
 
     public List<Vector2> datas
     {
@@ -20,13 +21,12 @@ public class Graph : MonoBehaviour
         set
         {
             _datas = value;
+            _min = new Vector2(_datas.Select(d => d.x).DefaultIfEmpty(0).Min(), _datas.Select(d => d.y).DefaultIfEmpty(0).Min());
+            _max = new Vector2(_datas.Select(d => d.x).DefaultIfEmpty(0).Max(), _datas.Select(d => d.y).DefaultIfEmpty(0).Max());
             _curve.positionCount = _datas.Count;
             _curve.SetPositions(_datas.Select(ToLocal).ToArray());
         }
     }
-
-    private Vector2 min => new Vector2(_datas.Select(d => d.x).DefaultIfEmpty(0).Min(), _datas.Select(d => d.y).DefaultIfEmpty(0).Min());
-    private Vector2 max => new Vector2(_datas.Select(d => d.x).DefaultIfEmpty(0).Max(), _datas.Select(d => d.y).DefaultIfEmpty(0).Max());
 
     /// <summary>
     /// The position of a data point in this object's rect.
@@ -34,13 +34,13 @@ public class Graph : MonoBehaviour
     public Vector3 ToLocal(Vector2 data)
     {
         Rect rect = GetComponent<RectTransform>().rect;
-        return new Vector3(rect.x + Mathf.InverseLerp(min.x, max.x, data.x) * rect.width, rect.y + Mathf.InverseLerp(min.y, max.y, data.y) * rect.height, 0);
+        return new Vector3(rect.x + Mathf.InverseLerp(_min.x, _max.x, data.x) * rect.width, rect.y + Mathf.InverseLerp(_min.y, _max.y, data.y) * rect.height, 0);
     }
 
     /// <summary>
     /// The x value at a fraction of the rect's width (0 left, 1 right).
     /// </summary>
-    public float XAt(float relativeX) => Mathf.Lerp(min.x, max.x, relativeX);
+    public float XAt(float relativeX) => Mathf.Lerp(_min.x, _max.x, relativeX);
 
     /// <summary>
     /// The y value of the data point whose x is nearest.

@@ -48,7 +48,7 @@ public class GraphPopup : MonoBehaviour
     public void SetHorizontalLine(float y)
     {
         _horizontalLine.positionCount = 2;
-        _horizontalLine.SetPositions(new[] { _graph.ToLocal(new Vector2(datas.Select(d => d.x).DefaultIfEmpty(0).Min(), y)), _graph.ToLocal(new Vector2(datas.Select(d => d.x).DefaultIfEmpty(0).Max(), y)) });
+        _horizontalLine.SetPositions(new[] { _graph.ToLocal(new Vector2(_graph.XAt(0), y)), _graph.ToLocal(new Vector2(_graph.XAt(1), y)) });
     }
 
     public void ClearCandidates()
