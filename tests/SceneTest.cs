@@ -22,6 +22,7 @@ public abstract class SceneTest
         Variables.age = -1;
         Variables.PatientHeight = 180;
         StaticVR_Manager.Input.Disconnect();
+        I2.Loc.LocalizationManager.CurrentLanguage = "English";
         Application.Reset();
         Player.Load("menu");
         Player.Frame();
