@@ -80,7 +80,7 @@ namespace UnityEngine
             if (type == typeof(RectTransform) && transform != null && !(transform is RectTransform))
             {
                 var rect = new RectTransform();
-                rect.CopyFrom(transform);
+                rect.Replace(transform);
                 components[components.IndexOf(transform)] = rect;
                 return transform = rect;
             }

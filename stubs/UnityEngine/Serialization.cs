@@ -88,14 +88,8 @@ namespace UnityEngine
                 if (c is Behaviour b) ((Behaviour)copy).enabled = b.enabled;
                 map[c] = copy;
             }
-            var t = clone.transform;
-            t.localPosition = original.transform.localPosition;
-            t.localRotation = original.transform.localRotation;
-            t.localScale = original.transform.localScale;
-            if (original.transform is RectTransform r && t is RectTransform rt)
-            {
-                rt.anchorMin = r.anchorMin; rt.anchorMax = r.anchorMax; rt.anchoredPosition = r.anchoredPosition; rt.sizeDelta = r.sizeDelta; rt.pivot = r.pivot;
-            }
+            Transform t = clone.transform;
+            t.CopyValuesFrom(original.transform);
             if (!original.activeSelf) clone.SetActive(false);
             foreach (Transform child in original.transform)
                 CloneTree(child.gameObject, map).transform.SetParent(t, false);

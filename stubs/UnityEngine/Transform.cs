@@ -47,11 +47,19 @@ namespace UnityEngine
 
         public bool IsChildOf(Transform other) => this == other || (_parent != null && _parent.IsChildOf(other));
 
-        internal virtual void CopyFrom(Transform other)
+        /// <summary>Takes the other transform's position, rotation and scale (and rect, for a RectTransform).</summary>
+        internal virtual void CopyValuesFrom(Transform other)
         {
             _localPosition = other._localPosition;
             _localRotation = other._localRotation;
             _localScale = other._localScale;
+            hasChanged = true;
+        }
+
+        /// <summary>Takes the other transform's place: its values, object, parent and children.</summary>
+        internal void Replace(Transform other)
+        {
+            CopyValuesFrom(other);
             gameObject = other.gameObject;
             if (other._parent != null)
             {
@@ -108,9 +116,9 @@ namespace UnityEngine
             sizeDelta = delta;
         }
 
-        internal override void CopyFrom(Transform other)
+        internal override void CopyValuesFrom(Transform other)
         {
-            base.CopyFrom(other);
+            base.CopyValuesFrom(other);
             if (other is RectTransform r)
             {
                 _anchorMin = r._anchorMin; _anchorMax = r._anchorMax; _anchoredPosition = r._anchoredPosition; _sizeDelta = r._sizeDelta; _pivot = r._pivot;
