@@ -280,9 +280,11 @@ public static class ExerciseScene
         foreach (string measure in measures)
         {
             string format = measure == "ReactionTime" || measure == "MeanVelocity" ? "F2" : "F0";
-            BarChart norm = Chart<BarChart>(measure + "Norm", composites, prefabs, compositeLegend, true, format);
+            // ResultsSetter sets the maxima of the other measures; directional control is a percentage.
+            var maximum = measure == "DirectionalControl" ? new[] { ("_maximumOverrideVal", (object)100f) } : new (string, object)[0];
+            BarChart norm = Chart<BarChart>(measure + "Norm", composites, prefabs, compositeLegend, true, format, maximum);
             BarChart composite = Chart<DualBarChart>(measure + "Composite", composites, prefabs, compositeLegend, true, format,
-                ("_referenceChart", norm), ("_aboveRefererenceBar", prefabs.above), ("_belowRefererenceBar", prefabs.below));
+                maximum.Concat(new (string, object)[] { ("_referenceChart", norm), ("_aboveRefererenceBar", prefabs.above), ("_belowRefererenceBar", prefabs.below) }).ToArray());
             string texts = measure.Replace("MaxPointExcursion", "MaxExcursion");
             GameObject textRow = Node("Composite" + texts + "Texts", composites);
             fields.Add(("_" + char.ToLower(measure[0]) + measure.Substring(1) + "Norm", norm));

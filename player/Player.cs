@@ -227,6 +227,7 @@ public static class Player
             case CustomToggle t: return $"toggled={t.IsToggled}" + (t.Disabled ? " (disabled)" : "");
             case ToggleLock l: return l.Toggled ? "locked" : "unlocked";
             case ProgressBar p: return $"progress={p.Progress:F2}";
+            case Bar bar: return "height=" + ((RectTransform)bar.transform).anchorMax.y.ToString("F2", CultureInfo.InvariantCulture);
             case BarChart chart:
                 var values = (List<float>)typeof(BarChart).GetField("_values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart);
                 return "values=[" + string.Join(" ", values.Select(v => v.ToString("0.##", CultureInfo.InvariantCulture))) + "]";

@@ -337,7 +337,7 @@ public class ResultsSetter : MonoBehaviour
   private void Start()
   {
     // The norm charts and the reference ellipse start with the age group of the age typed in the
-    // menu, 20–39 for any age outside the norms.
+    // menu: 70–79 for any older age, 20–39 for a younger or unreadable one.
     Use(NormativeRangeOf(Variables.age));
   }
 
@@ -345,7 +345,7 @@ public class ResultsSetter : MonoBehaviour
   {
     if (40 <= age && age <= 59) return NormativeRange.From40To59;
     if (60 <= age && age <= 69) return NormativeRange.From60To69;
-    if (70 <= age && age <= 79) return NormativeRange.From70To79;
+    if (70 <= age) return NormativeRange.From70To79;
     return NormativeRange.From20To39;
   }
 

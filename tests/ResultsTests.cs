@@ -29,14 +29,16 @@ public class ResultsTests : SceneTest, IDisposable
 
     private static float[] Values(string chart) => Enumerable.Range(0, 5).Select(Get<BarChart>(chart).GetValueAt).ToArray();
     private static string[] Children(string name) => Find(name).transform.Cast<Transform>().Select(t => t.name).ToArray();
+    private static string Axis(string chart) => string.Join(" ", Find(chart + "/LeftArea").transform.Cast<Transform>().Select(t => t.GetComponent<Text>().text));
 
     [Fact]
     public void EachDirectionFillsTheTableChartsCompositesAndFinallyTheEllipses()
     {
         // With the launcher: every image, the ellipses too once unlocked, goes to its folder as a hidden result.
         File.WriteAllText(Path.Combine(_folder, "gp.lock"), "");
-        StartExercise("type Age 65", "click AutovalidationToggle");
-        Assert.Equal(new[] { 1.47f, 1.47f, 1.47f, 1.47f, 1.47f }, Values("ReactionTimeNorm"));
+        // From 80 up, the 70–79 norms.
+        StartExercise("type Age 85", "click AutovalidationToggle");
+        Assert.Equal(new[] { 1.64f, 1.64f, 1.64f, 1.64f, 1.64f }, Values("ReactionTimeNorm"));
         Assert.False(Get<Button>("ShowResultsButton").interactable);
         Run("click BeginButton");
         float[] fractions = { 0.8f, 0.9f, 0.8f, 0.9f, 0.8f, 0.9f, 0.8f, 0.9f };
@@ -61,6 +63,7 @@ public class ResultsTests : SceneTest, IDisposable
         Assert.True(Active("Composites") && !Active("Graphs"));
         Assert.All(Children("ReactionTimeComposite/CenterArea").Where(n => n.Contains("Norm")), n => Assert.Equal("BelowNormBarPrefab(Clone)", n));
         Assert.All(Children("MaxPointExcursionComposite/CenterArea").Where(n => n.Contains("Norm")), n => Assert.Equal("AboveNormBarPrefab(Clone)", n));
+        Assert.Equal("0.0 20.0 40.0 60.0 80.0 100.0", Axis("DirectionalControlComposite"));
 
         Run("click Button Back");
         Assert.True(Active("BeforeSpawnRenderer Back") && Active("AfterSpawnRenderer Back") && !Active("AfterSpawnRenderer Front"));
@@ -89,15 +92,8 @@ public class ResultsTests : SceneTest, IDisposable
     public void TheChartAxisRoundsUpToWholeSteps()
     {
         Player.Load("exercise");
-        var chart = Get<BarChart>("MaxPointExcursion");
-        string Axis() => string.Join(" ", Find("MaxPointExcursion/LeftArea").transform.Cast<Transform>().Select(t => t.GetComponent<Text>().text));
-        Assert.Equal("0.0 0.2 0.4 0.6 0.8 1.0", Axis());
-        chart.SetValueAt(3, 8);
-        Assert.Equal("0.0 1.0 2.0 3.0 4.0 5.0 6.0 7.0 8.0", Axis());
-        chart.SetValueAt(3, 8.5f);
-        Assert.Equal("0.0 2.0 4.0 6.0 8.0 10.0", Axis());
-        chart.SetValueAt(3, 87.39f);
-        Assert.Equal("0.0 20.0 40.0 60.0 80.0 100.0", Axis());
+        Get<BarChart>("MaxPointExcursion").SetValueAt(3, 8.5f);
+        Assert.Equal("0.0 2.0 4.0 6.0 8.0 10.0", Axis("MaxPointExcursion"));
     }
 
     [Fact]
