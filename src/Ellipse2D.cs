@@ -96,12 +96,12 @@ public class Ellipse2D
         }
         else if (xAxis == 0)
         {
-            Segment vertical = Segment.WithPoints(new Vector2(center.x, center.y - _yAxis), new Vector2(center.x, center.y + _yAxis));
+            Segment vertical = Segment.WithPoints(new Vector2(0, -_yAxis), new Vector2(0, _yAxis));
             return vertical.IntersectionWith(line);
         }
         else if (yAxis == 0)
         {
-            Segment horizontal = Segment.WithPoints(new Vector2(center.x - _xAxis, center.y), new Vector2(center.x + _xAxis, center.y));
+            Segment horizontal = Segment.WithPoints(new Vector2(-_xAxis, 0), new Vector2(_xAxis, 0));
             return horizontal.IntersectionWith(line);
         }
         // The ellipse origin is (0;0), which means it has to be actually (center.x ; center.y)
@@ -112,7 +112,7 @@ public class Ellipse2D
             float x = line.Start.x;
             // Outside this x range the square root below would receive a negative argument and
             // produce NaN.
-            if (x < center.x - _xAxis || x > center.x + _xAxis)
+            if (x < -_xAxis || x > _xAxis)
             {
                 return Intersection2D.None();
             }
@@ -133,7 +133,7 @@ public class Ellipse2D
         if (line.IsHorizontal)
         {
             float y = line.Start.y;
-            if (y < center.y - _yAxis || y > center.y + _yAxis)
+            if (y < -_yAxis || y > _yAxis)
             {
                 return Intersection2D.None();
             }

@@ -103,7 +103,7 @@ public class Line {
         float yZero = GetYWhenXIs0();
         // The parallel check above keeps slope and otherSlope apart, so this denominator is not
         // zero.
-        float x = (other.GetYWhenXIs0() - yZero) / (otherSlope - slope);
+        float x = (other.GetYWhenXIs0() - yZero) / (slope - otherSlope);
         return Intersection2D.Single(new Vector2(x, GetY(x)));
     }
 

@@ -55,8 +55,6 @@ namespace SolviraDevelopment.Communication
 
         public string Id = Guid.NewGuid().ToString();
         public DictionaryStringString Name;
-        public ParameterStatusType Status;
-        public ParameterUIComponentType UIComponentType;
         public List<UnityEngine.Object> UIComponents;
         public bool Visible;
         public Parameters.AParameter.Type Type;
@@ -67,8 +65,6 @@ namespace SolviraDevelopment.Communication
             Parameters.AParameter.Type type, string prefix, string suffix, bool readOnly, int order)
         {
             Name = name;
-            Status = status;
-            UIComponentType = uiComponentType;
             UIComponents = uiComponents;
             Visible = visible;
             Type = type;

@@ -185,6 +185,5 @@ namespace UnityEngine
     {
         public readonly Type[] Types;
         public RequireComponent(Type type) { Types = new[] { type }; }
-        public RequireComponent(Type type, Type type2) { Types = new[] { type, type2 }; }
     }
 }

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, UpArrow, DownArrow, RightArrow, LeftArrow }
+    public enum KeyCode { Escape }
 
     public static class Input
     {
@@ -122,14 +122,25 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Loads a file URL at once: its text, and its image when it holds one.</summary>
+    /// <summary>Loads a file URL at once: its text, and its image when it holds one. A file that can't be
+    /// read is reported and gives empty data; data that is not an image gives a small blank texture.</summary>
     public class WWW : YieldInstruction
     {
-        private readonly byte[] _bytes;
-        public WWW(string url) { _bytes = File.ReadAllBytes(new Uri(url).LocalPath); }
-        public bool isDone => true;
+        private readonly byte[] _bytes = new byte[0];
+        public WWW(string url)
+        {
+            try { _bytes = File.ReadAllBytes(new Uri(url).LocalPath); }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { Debug.LogError($"{url}: {e.Message}"); }
+        }
         public string text => System.Text.Encoding.UTF8.GetString(_bytes);
-        public Texture2D texture => Texture2D.Decode(_bytes);
+        public Texture2D texture
+        {
+            get
+            {
+                try { return Texture2D.Decode(_bytes); }
+                catch (Exception) { return new Texture2D(8, 8); }
+            }
+        }
     }
 
     public class Material : Object
@@ -139,7 +150,6 @@ namespace UnityEngine
         public Material(Material source) { name = source.name; color = source.color; _floats = new Dictionary<string, float>(source._floats); }
         internal Material(string name) { this.name = name; }
         public void SetFloat(string propertyName, float value) => _floats[propertyName] = value;
-        public float GetFloat(string propertyName) => _floats.TryGetValue(propertyName, out float v) ? v : 0;
     }
 
     public class Sprite : Object

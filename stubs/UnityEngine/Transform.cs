@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public bool hasChanged { get; set; } = true;
         public Transform parent { get => _parent; set => SetParent(value); }
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
