@@ -71,7 +71,9 @@ public static class ExerciseScene
         GameObject validateRedo = Node("ValidateRedoReveal", canvas, active: false);
         Button validate = Button("ValidateButton", validateRedo.transform, "Validate");
         Button redo = Button("RedoButton", validateRedo.transform, "Redo");
-        var validateRedoReveal = Add<RevealEffect>(validateRedo, ("_rootElement", validateRedo.transform));
+        var validateRedoReveal = Add<RevealEffect>(validateRedo, ("_rootElement", validateRedo.transform),
+            ("_images", new List<Image> { validate.GetComponent<Image>(), redo.GetComponent<Image>() }),
+            ("_texts", new[] { validate, redo }.Select(b => b.transform.GetChild(0).GetComponent<Text>()).ToList()));
         Add<WidthShrinker>(validateRedo, ("_rects", new List<RectTransform> { (RectTransform)validate.transform, (RectTransform)redo.transform }), ("_spacing", 10f));
         Button validateAndRedoAnother = Button("ValidateAndRedoAnotherButton", canvas, "Validate and redo another", active: false);
         Add<RevealEffect>(validateAndRedoAnother.gameObject, ("_rootElement", validateAndRedoAnother.transform));

@@ -122,7 +122,15 @@ public static class Player
                 Frame();
                 break;
             case "click":
-                Send<IPointerClickHandler>(rest, (h, d) => { if (h is IPointerDownHandler down) down.OnPointerDown(d); h.OnPointerClick(d); });
+                // An optional point inside the object, in fractions of its size from the lower-left corner.
+                Vector2? point = null;
+                if (words.Length >= 4 && float.TryParse(words[^2], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) &&
+                    float.TryParse(words[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y) && Find(string.Join(' ', words[1..^2])) != null)
+                {
+                    point = new Vector2(x, y);
+                    rest = string.Join(' ', words[1..^2]);
+                }
+                Send<IPointerClickHandler>(rest, (h, d) => { if (h is IPointerDownHandler down) down.OnPointerDown(d); h.OnPointerClick(d); }, point);
                 break;
             case "hover":
                 Send<IPointerEnterHandler>(rest, (h, d) => h.OnPointerEnter(d));
@@ -162,7 +170,7 @@ public static class Player
         return !Application.hasQuit;
     }
 
-    private static void Send<T>(string name, Action<T, PointerEventData> send)
+    private static void Send<T>(string name, Action<T, PointerEventData> send, Vector2? point = null)
     {
         GameObject target = Find(name);
         if (target == null)
@@ -170,7 +178,8 @@ public static class Player
             Console.WriteLine($"No active object named '{name}'.");
             return;
         }
-        var data = new PointerEventData { position = target.transform is RectTransform rect ? rect.ScreenPivot : Vector2.zero };
+        Vector2 fractions = point ?? new Vector2(0.5f, 0.5f);
+        var data = new PointerEventData { position = target.transform is RectTransform rect ? rect.ScreenPivot + rect.rect.min + Vector2.Scale(rect.rect.size, fractions) : Vector2.zero };
         foreach (T handler in target.GetComponents<T>())
         {
             try { send(handler, data); }
@@ -185,7 +194,13 @@ public static class Player
         {
             GameObject target = Find(string.Join(' ', words.Take(split)));
             if (target == null) continue;
-            target.GetComponentInChildren<Text>().text = string.Join(' ', words.Skip(split));
+            Text text = target.GetComponentInChildren<Text>();
+            if (text == null)
+            {
+                Console.WriteLine($"type NAME TEXT: '{target.name}' has no text.");
+                return;
+            }
+            text.text = string.Join(' ', words.Skip(split));
             Frame();
             return;
         }

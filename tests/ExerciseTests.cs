@@ -177,20 +177,24 @@ public class ExerciseTests : SceneTest
         Assert.Equal("HOLD STILL IN THE CENTRE", TextOf("StateStatus"));
         Assert.Equal("-", TextOf("Row Front/Column ReactionTime"));
 
-        // A first move at once, a second one 3 s later: the earliest starts selected, a click in the middle
-        // of the curve selects the nearest, the second.
+        // Moves at once, 1 s and 3 s later: the latest starts selected, a click at 1.1 s on the time axis
+        // selects the nearest, the second.
         Assert.True(WaitFor(() => TextOf("StateStatus") == "PATIENT ATTEMPT"));
         Run("wait 0.05");
-        Lean(ObjectivePosition("Front") * 0.3f);
-        Run("wait 3");
+        Lean(ObjectivePosition("Front") * 0.2f);
+        Run("wait 1");
+        Lean(ObjectivePosition("Front") * 0.4f);
+        Run("wait 2");
         Lean(ObjectivePosition("Front") * 0.8f);
         Assert.True(WaitFor(() => Active("GraphPopup/Root"), 5));
         Lean(Vector2.zero);
         Image[] markers = Find("Graph").transform.Cast<Transform>().Where(t => t.name == "CandidatePrefab(Clone)").Select(t => t.GetComponent<Image>()).ToArray();
-        Assert.Equal(new[] { new Color(0.5f, 0.5f, 0.5f), new Color(0.9f, 0.3f, 0.3f) }, markers.Select(m => m.color));
-        Run("click GraphArea", "click GraphPopup/Root/ConfirmButton", "wait 0.1");
+        Assert.Equal(new[] { new Color(0.5f, 0.5f, 0.5f), new Color(0.5f, 0.5f, 0.5f), new Color(0.9f, 0.3f, 0.3f) }, markers.Select(m => m.color));
+        var graph = Get<Graph>("Graph");
+        float at = Mathf.InverseLerp(graph.XAt(0), graph.XAt(1), 1.1f);
+        Run(System.FormattableString.Invariant($"click GraphArea {at} 0.5"), "click GraphPopup/Root/ConfirmButton", "wait 0.1");
         Assert.Equal("VALIDATION", TextOf("StateStatus"));
-        Assert.InRange(float.Parse(TextOf("Row Front/Column ReactionTime"), System.Globalization.CultureInfo.InvariantCulture), 3f, 3.2f);
+        Assert.InRange(float.Parse(TextOf("Row Front/Column ReactionTime"), System.Globalization.CultureInfo.InvariantCulture), 1f, 1.2f);
     }
 
     [Fact]

@@ -70,16 +70,20 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void AutostartClicksTheMenuAndTheBeginButtons()
+    public void AutostartClicksTheMenuAndTheBeginButtonsWithTheLauncherSettings()
     {
+        string folder = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(folder, "CommunicationInput.json"),
+            "{\"GhostToggle Back\": false, \"GhostToggle Left\": false, \"GhostOrderDropdown\": 1, \"Age\": \"75\", \"Taille\": \"160\"}");
         var start = new ProcessStartInfo("dotnet", $"\"{typeof(Player).Assembly.Location}\" autostart")
         {
-            RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false,
-            WorkingDirectory = Directory.CreateTempSubdirectory().FullName,
+            RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = folder,
         };
         using Process player = Process.Start(start);
-        player.StandardInput.WriteLine("wait 0.5");
-        player.StandardInput.WriteLine("show BeginButton");
+        // The menu after its first frame, before the autostart click.
+        foreach (string command in new[] { "show PartialTestToggle", "show OrderText 4", "show OrderText 7", "wait 0.5", "show BeginButton",
+            "platform 7.2 7.2 12.8 12.8 7.2 7.2 12.8 12.8", "wait 2.8", "show HeightText", "show ReactionTimeNorm" })
+            player.StandardInput.WriteLine(command);
         player.StandardInput.Close();
         string output = player.StandardOutput.ReadToEnd();
         player.WaitForExit();
@@ -87,6 +91,12 @@ public class MenuTests : SceneTest
         Assert.Contains("Scene 'exercise' loaded.", output);
         Assert.Contains("[GPV3] Exercice : AutoStart triggered", output);
         Assert.Contains("BeginButton: color=#FFFFFFFF, interactable=False", output);
+        // Back and Left off, the order counterclockwise (FrontLeft second), 75 years and 160 cm.
+        Assert.Contains("PartialTestToggle: color=#FFFFFFFF, isOn=True", output);
+        Assert.Contains("OrderText 4: text=\"\"", output);
+        Assert.Contains("OrderText 7: text=\"2\"", output);
+        Assert.Contains("HeightText: text=\"160 cm\"", output);
+        Assert.Contains("ReactionTimeNorm: values=[1.64 1.64", output);
     }
 
     [Fact]
