@@ -145,11 +145,11 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
         public Color color { get; set; } = Color.white;
-        public Material(Material source) { name = source.name; color = source.color; _floats = new Dictionary<string, float>(source._floats); }
+        public Material(Material source) { name = source.name; color = source.color; }
         internal Material(string name) { this.name = name; }
-        public void SetFloat(string propertyName, float value) => _floats[propertyName] = value;
+        /// <summary>A shader property: no renderer reads it.</summary>
+        public void SetFloat(string propertyName, float value) { }
     }
 
     public class Sprite : Object
