@@ -85,7 +85,8 @@ public class Ellipse2D
         // squared half-axes.
         if (xAxis == 0 && yAxis == 0)
         {
-            if (line.Start == new Vector2(0, 0))
+            // The point is hit when the line starts on it or its start lies along its direction.
+            if (line.Start == new Vector2(0, 0) || line.IsParallelTo(new Line(new Vector2(0, 0), line.Start)))
             {
                 return Intersection2D.Single(new Vector2(0, 0));
             }

@@ -44,8 +44,11 @@ public class Line {
         return new Line(start, end - start);
     }
 
+    // Normalizing two vectors of one direction can leave them a few float roundings apart.
+    private const float ParallelTolerance = 1e-6f;
+
     /// <summary>
-    /// Directions are parallel when equal or opposite within epsilon.
+    /// Directions are parallel when equal or opposite within ParallelTolerance.
     /// </summary>
     public bool IsParallelTo(Line other)
     {
@@ -58,17 +61,17 @@ public class Line {
         float dirSumX = otherDirection.x + direction.x;
         float dirSumY = otherDirection.y + direction.y;
 
-        return (Mathf.Abs(dirDiffX) < Mathf.Epsilon && Mathf.Abs(dirDiffY) < Mathf.Epsilon) ||
-                (Mathf.Abs(dirSumX) < Mathf.Epsilon && Mathf.Abs(dirSumY) < Mathf.Epsilon);
+        return (Mathf.Abs(dirDiffX) < ParallelTolerance && Mathf.Abs(dirDiffY) < ParallelTolerance) ||
+                (Mathf.Abs(dirSumX) < ParallelTolerance && Mathf.Abs(dirSumY) < ParallelTolerance);
     }
 
     public virtual Intersection2D IntersectionWith(Line other)
     {
         if (IsParallelTo(other))
         {
-            // Parallel lines coincide only if the vector linking their starts is parallel too;
-            // otherwise they never meet.
-            if (this.IsParallelTo(new Line(this.Start, other.Start - this.Start)))
+            // Parallel lines coincide if they share their start, or if the vector linking their
+            // starts is parallel too; otherwise they never meet.
+            if (other.Start == this.Start || this.IsParallelTo(new Line(this.Start, other.Start - this.Start)))
             {
                 return Intersection2D.Infinite();
             }

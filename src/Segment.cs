@@ -78,8 +78,22 @@ public class Segment : Line {
         switch (lineIntersection.type)
         {
             case Intersection2D.Type.None:
-            case Intersection2D.Type.Infinite:
                 return lineIntersection;
+            case Intersection2D.Type.Infinite:
+                // Collinear: the overlap is the other segment's span, cut to this segment's bounds.
+                float startProgress = GetProgressOf(segment.Start);
+                float endProgress = GetProgressOf(segment.End);
+                float from = Mathf.Max(0, Mathf.Min(startProgress, endProgress));
+                float to = Mathf.Min(1, Mathf.Max(startProgress, endProgress));
+                if (from > to)
+                {
+                    return Intersection2D.None();
+                }
+                if (from == to)
+                {
+                    return Intersection2D.Single(Start + Vector * from);
+                }
+                return Intersection2D.Infinite(Start + Vector * from, Start + Vector * to);
             case Intersection2D.Type.Single:
                 Vector2 intersection = lineIntersection.points[0];
                 float progress = GetProgressOf(intersection);

@@ -27,4 +27,24 @@ public class GeometryTests
         // Flat: centred (2, 0), half-axes 0 and 3, met by y = 1.
         Near(new Vector2(2, 1), new Ellipse2D(new Vector2(2, 0), 0, 3).IntersectionsWithLine(new Line(new Vector2(0, 1), new Vector2(1, 0))).points.Single());
     }
+
+    [Fact]
+    public void ParallelCollinearAndPointCasesMeetOnlyWhereTheyShare()
+    {
+        // y = x and y = x + 1 stay apart, though (1, 1) and (3, 3) normalize a rounding apart.
+        Assert.Equal(Intersection2D.Type.None, new Line(new Vector2(0, 0), new Vector2(1, 1)).IntersectionWith(new Line(new Vector2(0, 1), new Vector2(3, 3))).type);
+        // The same line run backwards from the same start is the line itself.
+        Assert.Equal(Intersection2D.Type.Infinite, new Line(new Vector2(1, 2), new Vector2(1, 1)).IntersectionWith(new Line(new Vector2(1, 2), new Vector2(-1, -1))).type);
+
+        // Collinear segments share their overlap only.
+        Segment first = Segment.WithPoints(new Vector2(0, 0), new Vector2(2, 0));
+        Assert.Equal(Intersection2D.Type.None, first.IntersectionWith(Segment.WithPoints(new Vector2(3, 0), new Vector2(4, 0))).type);
+        Intersection2D overlap = first.IntersectionWith(Segment.WithPoints(new Vector2(3, 0), new Vector2(1, 0)));
+        Assert.Equal(Intersection2D.Type.Infinite, overlap.type);
+        Near(new Vector2(1, 0), overlap.points[0]);
+        Near(new Vector2(2, 0), overlap.points[1]);
+
+        // A point ellipse at (1, 1) lies on y = x started at the origin.
+        Near(new Vector2(1, 1), new Ellipse2D(new Vector2(1, 1), 0, 0).IntersectionsWithLine(new Line(new Vector2(0, 0), new Vector2(1, 1))).points.Single());
+    }
 }
