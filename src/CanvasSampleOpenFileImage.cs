@@ -32,8 +32,12 @@ public class CanvasSampleOpenFileImage : MonoBehaviour, IPointerDownHandler
 
     private IEnumerator OutputRoutine(string url)
     {
-        WWW loader = new WWW(url);
-        yield return loader;
-        output.texture = loader.texture;
+        using (WWW loader = new WWW(url))
+        {
+            yield return loader;
+            // The texture loaded before is replaced, so it is released.
+            Destroy(output.texture);
+            output.texture = loader.texture;
+        }
     }
 }

@@ -123,8 +123,8 @@ public class CustomToggle : MonoBehaviour, IPointerClickHandler, IPointerEnterHa
     
     public void OnPointerClick(PointerEventData eventData)
     {
-        // Disabled toggles ignore clicks and hover, so _pointerIn keeps whatever value it had when
-        // disabled.
+        // Disabled toggles ignore clicks and entering; leaving still clears _pointerIn, so no hover
+        // shows once enabled again.
         if (_disabled) return;
         
         Toggle(!_toggled);
@@ -140,9 +140,9 @@ public class CustomToggle : MonoBehaviour, IPointerClickHandler, IPointerEnterHa
 
     public void OnPointerExit(PointerEventData eventData)
     {
+        _pointerIn = false;
         if (_disabled) return;
         
-        _pointerIn = false;
         UpdateAppearance();
     }
     

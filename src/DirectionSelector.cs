@@ -56,6 +56,9 @@ public class DirectionSelector : MonoBehaviour
         get => _customToggles.First().Disabled;
         set
         {
+            // Setting the state it already has would cache the all-on state over the selection.
+            if (value == Disabled) return;
+
             _customToggles.ForEach(customToggle => customToggle.Disabled = value);
             // Disabling saves the current selection and turns every direction on; enabling
             // restores the saved selection.

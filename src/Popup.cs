@@ -103,8 +103,9 @@ public class Popup : MonoBehaviour
             { Type.Bad, _badColor },
         };
 
-        // _type already defaults to Neutral, so this call returns early and the bar colour is not
-        // set here.
+        // _type already defaults to Neutral, so SetType would return early: the bar colour is
+        // written here.
+        _barColor.color = _typeToColor[_type];
         SetType(Type.Neutral);
     }
 

@@ -39,12 +39,14 @@ public class WidthShrinker : MonoBehaviour
     private float RecomputeWidth()
     {
         float totalWidth = 0;
-        foreach (var rect in _rects)
+        // Deactivated rects take no room.
+        var activeRects = _rects.Where(rect => rect.gameObject.activeSelf).ToList();
+        foreach (var rect in activeRects)
             totalWidth += rect.rect.width;
 
-        // Three rects of width 100 with spacing 10 and margins 5 give 5 + 300 + 20 + 5 = 330. With
-        // no rects, only the two margins remain.
-        float totalSpacing = _rects.Count == 0 ? 0 : ((_rects.Count - 1) * _spacing);
+        // Three active rects of width 100 with spacing 10 and margins 5 give 5 + 300 + 20 + 5 = 330.
+        // With no active rects, only the two margins remain.
+        float totalSpacing = activeRects.Count == 0 ? 0 : ((activeRects.Count - 1) * _spacing);
         return _marginLeft + totalWidth + totalSpacing + _marginRight;
     }
 }

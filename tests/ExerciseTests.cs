@@ -134,6 +134,8 @@ public class ExerciseTests : SceneTest
 
         Run("click Button Right");
         Assert.True(Get<Button>("RedoButton").interactable);
+        // With validate hidden, the buttons' row shrinks to the redo button.
+        Assert.Equal(((RectTransform)Find("RedoButton").transform).rect.width, ((RectTransform)Find("ValidateRedoReveal").transform).rect.width);
         Run("click RedoButton");
         Assert.False(Active("EndObject"));
         Assert.Equal("Right", Attempt(0.5f));

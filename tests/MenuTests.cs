@@ -56,9 +56,12 @@ public class MenuTests : SceneTest
         Run("click Direction Back");
         Assert.True(Get<Button>("StartButton").interactable);
 
-        // Unchecking the partial test puts every direction back.
+        // Unchecking the partial test puts every direction back, and checking it again the choice.
         Run("click PartialTestToggle");
         Assert.Equal("1 8 7 6 5 4 3 2", Orders());
+        Get<DirectionSelector>("DirectionSelector").Disabled = true;
+        Run("click PartialTestToggle");
+        Assert.Equal("Back", Directions.Single(d => On("Direction " + d)));
     }
 
     [Fact]

@@ -124,8 +124,10 @@ namespace UnityEngine
 
     /// <summary>Loads a file URL at once: its text, and its image when it holds one. A file that can't be
     /// read is reported and gives empty data; data that is not an image gives a small blank texture.</summary>
-    public class WWW : YieldInstruction
+    public class WWW : YieldInstruction, IDisposable
     {
+        /// <summary>Nothing is held open: the file is read whole when the loader is made.</summary>
+        public void Dispose() { }
         private readonly byte[] _bytes = new byte[0];
         public WWW(string url)
         {
