@@ -19,6 +19,12 @@ public class DualBarChart : BarChart
         _referenceChart.OnValueChange.AddListener(ReferenceGraphChanged);
     }
 
+    private void OnDestroy()
+    {
+        // The reference chart may outlive this one.
+        _referenceChart.OnValueChange.RemoveListener(ReferenceGraphChanged);
+    }
+
     private void ReferenceGraphChanged(BarChart _ref)
     {
         UpdateRendering();   

@@ -695,9 +695,9 @@ public class ResultsSetter : MonoBehaviour
   // Formula for MV
   private float MeanVelocityComposite(float prevScore, float mainScore, float nextScore)
   {
-    // Weighted mean: main score weight 1, each neighbour the same weight w, divided by 2w + 1.
+    // Weighted mean: main score weight 1, each neighbour sin(45°) = 0.707, divided by 2w + 1.
     // Three equal inputs of 50 return 50.
-    return (Mathf.Sin(45.0f) * prevScore + mainScore + nextScore * Mathf.Sin(45.0f)) / (2.0f * Mathf.Sin(45.0f) + 1.0f);
+    return (Mathf.Sin(45.0f * Mathf.Deg2Rad) * prevScore + mainScore + nextScore * Mathf.Sin(45.0f * Mathf.Deg2Rad)) / (2.0f * Mathf.Sin(45.0f * Mathf.Deg2Rad) + 1.0f);
   }
 
   private float ExcursionComposite(float prevScore, float mainScore, float nextScore)

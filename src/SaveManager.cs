@@ -276,27 +276,34 @@ public class SaveManager : MonoBehaviour
         string dateString = DateTime.Now.ToString("yyyy-MM-dd-HH-mm");
         string renderTextureIntroString = "_" + dateString + "_";
 
-        foreach (var imageRenderingInfo in imageRenderingInfos)
+        // A failing save still puts the hidden objects and the moves view back.
+        try
         {
-            Texture2D extractedTexture2D = TextureUtilities.ExtractTexture2DFromRenderTexture(imageRenderingInfo.RenderTexture);
+            foreach (var imageRenderingInfo in imageRenderingInfos)
+            {
+                Texture2D extractedTexture2D = TextureUtilities.ExtractTexture2DFromRenderTexture(imageRenderingInfo.RenderTexture);
 
-            if (imageRenderingInfo.WhiteBackground)
-                extractedTexture2D.ApplyPixelOperation(PixelOperation.WhitenTransparency);
+                if (imageRenderingInfo.WhiteBackground)
+                    extractedTexture2D.ApplyPixelOperation(PixelOperation.WhitenTransparency);
 
-            SaveTextureAsPNGResults(extractedTexture2D, renderTextureIntroString, imageRenderingInfo.EnglishName, imageRenderingInfo.FrenchName, dateString);
+                SaveTextureAsPNGResults(extractedTexture2D, renderTextureIntroString, imageRenderingInfo.EnglishName, imageRenderingInfo.FrenchName, dateString);
+                Destroy(extractedTexture2D);
+            }
+
+            Debug.Log("Results images saved in \"" + (_usingGP ? GP_Images_Path : userSavesDirectory) + "\"");
         }
-
-        Debug.Log("Results images saved in \"" + (_usingGP ? GP_Images_Path : userSavesDirectory) + "\"");
-
-        foreach (var wasActive in goToReactivate) // reeanble wasActive objects
+        finally
         {
-            wasActive.SetActive(true);
-        }
+            foreach (var wasActive in goToReactivate) // reeanble wasActive objects
+            {
+                wasActive.SetActive(true);
+            }
 
-        // needed if change
-        if (needRestore)
-        {
-            _circleButtons.SetSelectedDirection(previousDirection);
+            // needed if change
+            if (needRestore)
+            {
+                _circleButtons.SetSelectedDirection(previousDirection);
+            }
         }
 
         onSaveEnd.Invoke();

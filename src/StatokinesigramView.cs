@@ -24,6 +24,9 @@ public class StatokinesigramView : MonoBehaviour
     public bool NeedUpdate = true;
 
     private Coroutine _updateDisplayCoroutine;
+    // What a running render changed, for undoing it when the view is hidden before it ends.
+    private List<GameObject> _goToEnableOnRenderEnd = new List<GameObject>();
+    private int _previousDirection;
 
     /// <summary>
     /// Only rebuilds while the view is shown. It does nothing if this GameObject is inactive.
@@ -43,6 +46,17 @@ public class StatokinesigramView : MonoBehaviour
         if (NeedUpdate && on)
         {
             UpdateDisplay();
+        }
+
+        if (!on && _updateDisplayCoroutine != null)
+        {
+            // Hiding stops the render: what it changed is put back, and the next showing renders.
+            StopCoroutine(_updateDisplayCoroutine);
+            _updateDisplayCoroutine = null;
+            NeedUpdate = true;
+            _loadingObject.SetActive(false);
+            _circleButtons.SetSelectedDirection(_previousDirection);
+            _goToEnableOnRenderEnd.ForEach(goToEnable => goToEnable.SetActive(true));
         }
 
         gameObject.SetActive(on);
@@ -66,7 +80,7 @@ public class StatokinesigramView : MonoBehaviour
 
     private IEnumerator UpdateDisplay_Coroutine()
     {
-        List<GameObject> goToEnableOnRenderEnd = new List<GameObject>();
+        List<GameObject> goToEnableOnRenderEnd = _goToEnableOnRenderEnd = new List<GameObject>();
 
         foreach (var goToDisable in _goToDisableOnRender)
         {
@@ -82,7 +96,7 @@ public class StatokinesigramView : MonoBehaviour
         _loadingObject.SetActive(true); // show loading
 
         // save needed info about the current moves UI state
-        int previousDirection = _circleButtons.direction;
+        int previousDirection = _previousDirection = _circleButtons.direction;
 
         _circleButtons.ToggleAllDirection(true, true);
 
@@ -95,6 +109,8 @@ public class StatokinesigramView : MonoBehaviour
 
         extractTexture2D.ApplyPixelOperation(PixelOperation.WhitenTransparency);
 
+        // The snapshot before is replaced, so it is released.
+        Destroy(_textureContainer.texture);
         _textureContainer.texture = extractTexture2D;
 
         _circleButtons.SetSelectedDirection(previousDirection);

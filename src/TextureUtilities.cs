@@ -23,8 +23,8 @@ public static class TextureUtilities
     }
 
     /// <summary>
-    /// The pixels are changed in place and the same texture is returned. SetPixels32 alone does not
-    /// upload to the GPU until Apply is called.
+    /// The pixels are changed in place, uploaded to the GPU with Apply, and the same texture is
+    /// returned.
     /// </summary>
     public static Texture2D ApplyPixelOperation(this Texture2D that, Func<Color32, Color32> pixelOperation)
     {
@@ -35,6 +35,7 @@ public static class TextureUtilities
         }
 
         that.SetPixels32(pixels32);
+        that.Apply();
 
         return that;
     }

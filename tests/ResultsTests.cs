@@ -48,6 +48,10 @@ public class ResultsTests : SceneTest, IDisposable
         Assert.Equal(80f, Get<BarChart>("MaxPointExcursion").GetValueAt(2), 0);
         Assert.Equal(90f, Get<BarChart>("EndPointExcursion").maximumOverrideVal, 0);
         Assert.Matches(@"^\d+$", TextOf("CompositeMaxExcursionText Right"));
+        // Right's composite weighs its diagonals sin 45° each against its own 1.
+        float[] max = Enumerable.Range(1, 3).Select(Get<BarChart>("MaxPointExcursion").GetValueAt).ToArray();
+        float w = MathF.Sin(MathF.PI / 4);
+        Assert.Equal((w * max[0] + max[1] + w * max[2]) / (2 * w + 1), Get<BarChart>("MaxPointExcursionComposite").GetValueAt(2), 2);
         Assert.Equal("-", TextOf("CompositeMaxExcursionText Front"));
         Assert.True(Get<Button>("ShowResultsButton").interactable);
         Assert.True(Get<ToggleLock>("EllipsesTab").Toggled);
@@ -71,6 +75,9 @@ public class ResultsTests : SceneTest, IDisposable
         Run("click AllButton");
         Assert.True(Active("AfterSpawnRenderer Front") && Active("AfterSpawnRenderer Back"));
 
+        // Leaving the tab before its render ends puts the patient back, and the next showing renders.
+        Run("click StatokinesigramTab", "click TableTab");
+        Assert.True(Active("Patient"));
         Run("click StatokinesigramTab", "wait 0.1");
         Texture snapshot = Get<RawImage>("TextureContainer").texture;
         Assert.Equal(512, snapshot.width);
