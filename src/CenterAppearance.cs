@@ -11,9 +11,8 @@ public class CenterAppearance : MonoBehaviour
 
     private void Awake()
     {
-        // The colour is read from the material, while the Set methods write SpriteRenderer.color,
-        // which is a separate tint.
-        _initialColor = GetComponent<SpriteRenderer>().material.color;
+        // The Set methods write the SpriteRenderer tint, so its colour is the one to restore.
+        _initialColor = GetComponent<SpriteRenderer>().color;
 
         SetDelayProgress(0);
     }
@@ -25,11 +24,14 @@ public class CenterAppearance : MonoBehaviour
     public void SetDelayProgress(float progress)
     {
         // Create a new mat to override _Arc1 value for custom progress.
-        Material mat = new Material(_delay.material);
+        Material previous = _delay.material;
+        Material mat = new Material(previous);
         mat.name = "RadialFill (modified)";
         mat.SetFloat("_Arc1", (1 - progress) * 360.0f);
 
         _delay.material = mat;
+        // The replaced material is this renderer's own copy, so it is released.
+        Destroy(previous);
     }
 
     public void SetWaitDelay()

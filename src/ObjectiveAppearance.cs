@@ -17,20 +17,22 @@ public class ObjectiveAppearance : MonoBehaviour
 
     private void Awake()
     {
-        // The colour is read before any SetWait call so ResetToDefault can bring it back.
-        _initialColor = GetComponent<SpriteRenderer>().material.color;
+        // The tint is read before any SetWait call so ResetToDefault can bring it back.
+        _initialColor = GetComponent<SpriteRenderer>().color;
         SetDelayProgress(0.0f);
     }
 
     public void SetDelayProgress(float progress)
     {
         // A new material is built on every call so the change does not touch the shared source
-        // material; the "_Arc1" angle goes from 360 at progress 0 down to 0 at progress 1, e.g.
-        // 0.25 gives 270.
-        Material delayRendererMaterial = new Material(_delay.material);
+        // material, and the one it replaces is released; the "_Arc1" angle goes from 360 at
+        // progress 0 down to 0 at progress 1, e.g. 0.25 gives 270.
+        Material previousMaterial = _delay.material;
+        Material delayRendererMaterial = new Material(previousMaterial);
         delayRendererMaterial.name = "RadialFill (modified)";
         delayRendererMaterial.SetFloat("_Arc1", (1.0f - progress) * (float)360);
         _delay.material = delayRendererMaterial;
+        Destroy(previousMaterial);
     }
 
     public void SetWaitDelay()

@@ -89,9 +89,9 @@ public static class PlatformInputHandler
         // get combined centroid
         // Divides the given value by the given maximum and uses the
         // result to Linearly interpolate a value between -1.0 and 1.0.
-        Vector2 full_CenterOfMass = new Vector2(0, 0);
+        Vector2 full_CenterOfMass = new Vector2(0.5f, 0.5f);
         // The two centroids are averaged by their loads. With no weight at all the result stays
-        // (0,0), and the mapping below then returns (-1,-1), not the centre.
+        // (0.5,0.5), which the mapping below turns into the centre.
         if (LDenominator + RDenominator != 0) {
             full_CenterOfMass = (Left_centriod_adjusted * LDenominator + Right_centriod_adjusted * RDenominator) / (LDenominator + RDenominator);
         }

@@ -98,9 +98,9 @@ public class Recorder : MonoBehaviour
 
         RecordList records = Variables.Records[(Direction)direction];
         // Records are split at the first one taken at or after objectiveTime. If none qualifies,
-        // FindIndex returns -1; Take then yields nothing and Skip yields everything, so the whole
-        // trace becomes the after line.
+        // the whole trace is the before line.
         int splitIdx = records.records.FindIndex(0, records.records.Count, record => record.time >= records.objectiveTime);
+        if (splitIdx < 0) splitIdx = records.records.Count;
 
         var beforeRecords = records.records.Take(splitIdx);
         var afterRecords = records.records.Skip(splitIdx).Take(records.records.Count - splitIdx);

@@ -402,6 +402,7 @@ public class TrialsHandler : MonoBehaviour
             Instance._currentObjective.GetComponent<ObjectiveAppearance>().SetDelayProgress(1.0f - Mathf.InverseLerp(0, _totalTime, Mathf.Max(0, _remainingTime))); // max 0 to prevent from negative remaining time
             if (!Instance._patient.weightDetected)
             {
+                ExitClean();
                 Instance._patientTrialProgress.Progress = 0.0f;
                 Instance._currentObjective.GetComponent<ObjectiveAppearance>().ResetToDefault();
                 Instance._patient.ToggleDirection(false);
@@ -454,11 +455,15 @@ public class TrialsHandler : MonoBehaviour
                         }
                     }
                     Debug.Log("Selected reaction time: " + selected);
-                    Instance._computer.SetReactionTime(selected);
+                    state = Instance._computer.SetReactionTime(selected);
                 }
                 else
                 {
-                    Instance._computer.SetReactionTime(reactionTimeCandidates.First());
+                    state = Instance._computer.SetReactionTime(reactionTimeCandidates.First());
+                }
+                if (state != LOS.Computer.ResultState.Success)
+                {
+                    return new AttemptFailState(Instance, state);
                 }
 
 
@@ -675,10 +680,16 @@ public class TrialsHandler : MonoBehaviour
             Instance._holdStillIndicator.SetActive(false);
         }
 
+        private void ExitStateClean()
+        {
+            Instance._center.GetComponent<CircleArea>().patientExited.RemoveListener(OnPatientExited);
+        }
+
 		public override State<TrialsHandler> Execute()
 		{
             if (_patientExited)
             {
+                ExitStateClean();
                 Instance._currentObjective.GetComponent<ObjectiveAppearance>().ResetToDefault();
                 Instance._patient.ToggleDirection(true);
                 return new CenterStabilizationState(Instance);
@@ -686,6 +697,7 @@ public class TrialsHandler : MonoBehaviour
 
             if (!Instance._patient.weightDetected)
             {
+                ExitStateClean();
                 return new AttemptFailState(Instance, LOS.Computer.ResultState.Fall);
 
             }
@@ -694,6 +706,7 @@ public class TrialsHandler : MonoBehaviour
 		    if (_remainingTime <= 0.0f)
 		    {
 		        // Wait end.
+                ExitStateClean();
                 Instance._objectiveTime = Time.timeSinceLevelLoad;
                 return new PatientAttemptState(Instance);
             }

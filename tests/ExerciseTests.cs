@@ -79,15 +79,20 @@ public class ExerciseTests : SceneTest
         Lean(Vector2.zero);
         Run("wait 0.8");
         Assert.Equal("HOLD STILL IN THE CENTRE", TextOf("StateStatus"));
+        // The delay fills take a new material at each step and release the one they replace.
+        Material centerDelay = Get<SpriteRenderer>("Center/Delay").material;
         Run("wait 0.3");
         Assert.Equal("DIRECTION INDICATION", TextOf("StateStatus"));
+        Assert.True(centerDelay == null);
 
         Assert.True(WaitFor(() => TextOf("StateStatus") == "PATIENT ATTEMPT", 3.1f));
         Assert.True(Get<AudioSource>("AudioPlayer").isPlaying);
         Assert.True(Active("LOSArea/Indicator"));
         Assert.Equal("Front", CurrentDirection());
+        Material objectiveDelay = Get<SpriteRenderer>("Objective Front/Delay").material;
         Run("wait 4");
         Assert.InRange(Get<ProgressBar>("PatientTrialProgress").Progress, 0.45f, 0.55f);
+        Assert.True(objectiveDelay == null);
         Lean(ObjectivePosition("Front") * 0.9f);
         Assert.True(WaitFor(() => TextOf("StateStatus") == "VALIDATION", 4.1f));
         Assert.Equal("90", TextOf("Row Front/Column EndPointExcursion"));
@@ -164,6 +169,13 @@ public class ExerciseTests : SceneTest
         Assert.Equal(Color.white, Get<Image>("Button Front").color);
         Assert.Equal("HOLD STILL IN THE CENTRE", TextOf("StateStatus"));
         Assert.Equal("Front", Attempt());
+
+        // Stepping off during the attempt hides the direction indicator.
+        Run("click ValidateButton");
+        Assert.True(WaitFor(() => TextOf("StateStatus") == "PATIENT ATTEMPT"));
+        Lean(Vector2.zero, total: 0);
+        Assert.True(Active("Popup/RootElement"));
+        Assert.False(Find("LOSArea").transform.Cast<Transform>().Single(t => t.name == "DirectionIndicator").gameObject.activeSelf);
     }
 
     [Fact]
