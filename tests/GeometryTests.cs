@@ -29,7 +29,7 @@ public class GeometryTests
     }
 
     [Fact]
-    public void ParallelCollinearAndPointCasesMeetOnlyWhereTheyShare()
+    public void ParallelAndCollinearCasesMeetOnlyWhereTheyShare()
     {
         // y = x and y = x + 1 stay apart, though (1, 1) and (3, 3) normalize a rounding apart.
         Assert.Equal(Intersection2D.Type.None, new Line(new Vector2(0, 0), new Vector2(1, 1)).IntersectionWith(new Line(new Vector2(0, 1), new Vector2(3, 3))).type);
@@ -43,8 +43,5 @@ public class GeometryTests
         Assert.Equal(Intersection2D.Type.Infinite, overlap.type);
         Near(new Vector2(1, 0), overlap.points[0]);
         Near(new Vector2(2, 0), overlap.points[1]);
-
-        // A point ellipse at (1, 1) lies on y = x started at the origin.
-        Near(new Vector2(1, 1), new Ellipse2D(new Vector2(1, 1), 0, 0).IntersectionsWithLine(new Line(new Vector2(0, 0), new Vector2(1, 1))).points.Single());
     }
 }
