@@ -80,13 +80,13 @@ public class StatokinesigramView : MonoBehaviour
 
     private IEnumerator UpdateDisplay_Coroutine()
     {
-        List<GameObject> goToEnableOnRenderEnd = _goToEnableOnRenderEnd = new List<GameObject>();
+        _goToEnableOnRenderEnd = new List<GameObject>();
 
         foreach (var goToDisable in _goToDisableOnRender)
         {
             if (goToDisable.activeSelf)
             {
-                goToEnableOnRenderEnd.Add(goToDisable);
+                _goToEnableOnRenderEnd.Add(goToDisable);
                 goToDisable.SetActive(false);
             }
         }
@@ -96,7 +96,7 @@ public class StatokinesigramView : MonoBehaviour
         _loadingObject.SetActive(true); // show loading
 
         // save needed info about the current moves UI state
-        int previousDirection = _previousDirection = _circleButtons.direction;
+        _previousDirection = _circleButtons.direction;
 
         _circleButtons.ToggleAllDirection(true, true);
 
@@ -113,7 +113,7 @@ public class StatokinesigramView : MonoBehaviour
         Destroy(_textureContainer.texture);
         _textureContainer.texture = extractTexture2D;
 
-        _circleButtons.SetSelectedDirection(previousDirection);
+        _circleButtons.SetSelectedDirection(_previousDirection);
 
         _textureContainer.gameObject.SetActive(true);
 
@@ -123,7 +123,7 @@ public class StatokinesigramView : MonoBehaviour
         // Cleared before re-enabling objects, so a later UpdateDisplay can start a new render.
         _updateDisplayCoroutine = null;
 
-        foreach (var goToEnable in goToEnableOnRenderEnd)
+        foreach (var goToEnable in _goToEnableOnRenderEnd)
         {
             goToEnable.SetActive(true);
         }
