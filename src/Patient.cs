@@ -25,10 +25,10 @@ public class Patient : MonoBehaviour
         }
         else
         {
-            float tW = StaticVR_Manager.Input.GetTotalWeight(true);
+            float totalWeight = StaticVR_Manager.Input.GetTotalWeight(true);
             // The weight only counts as a patient on the platform inside [2, 2000); outside that
             // range the position snaps to the origin.
-            if (2.0f <= tW && tW < 2000.0f)
+            if (2.0f <= totalWeight && totalWeight < 2000.0f)
             {
                 weightDetected = true;
                 transform.localPosition = PlatformInputHandler.GetFinalPosition(Variables.PatientHeight);

@@ -17,7 +17,7 @@ public class WaitingPlatforms : MonoBehaviour
     private void Awake()
     {
         // Assignment replaces any callback already set on the popup.
-        GetComponent<WaitingActionPopup>().actionOnHideAfterValidation = DisplayScaleToZeroPopup;
+        GetComponent<WaitingActionPopup>().actionOnHideAfterValidation = DisplayPlacePatientPopup;
         // Tare buttons stay locked until every platform reports reading data.
         foreach (var b in _tareButtons)
             b.interactable = false;
@@ -36,7 +36,7 @@ public class WaitingPlatforms : MonoBehaviour
         }
     }
 
-    private void DisplayScaleToZeroPopup()
+    private void DisplayPlacePatientPopup()
     {
         _placePatientPopup.Show();
         _placePatientPopup.GetComponent<PlacePatient>().BeginWeightTracking();
