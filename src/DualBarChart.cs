@@ -13,7 +13,7 @@ public class DualBarChart : BarChart
 
     private int _barIdx;
     // Start is called before the first frame update
-    protected new void Start()
+    protected void Start()
     {
         UpdateRendering();
         _referenceChart.OnValueChange.AddListener(ReferenceGraphChanged);

@@ -30,7 +30,7 @@ public class ObjectiveAppearance : MonoBehaviour
         Material previousMaterial = _delay.material;
         Material delayRendererMaterial = new Material(previousMaterial);
         delayRendererMaterial.name = "RadialFill (modified)";
-        delayRendererMaterial.SetFloat("_Arc1", (1.0f - progress) * (float)360);
+        delayRendererMaterial.SetFloat("_Arc1", (1.0f - progress) * 360.0f);
         _delay.material = delayRendererMaterial;
         Destroy(previousMaterial);
     }

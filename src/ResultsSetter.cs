@@ -362,7 +362,7 @@ public class ResultsSetter : MonoBehaviour
     var directionIndex = (int)direction;
     // A missing reaction time is plotted as 0.
     _reactionTime.SetValueAt(directionIndex, result.reactionTime.GetValueOrDefault());
-    _meanVelocity.SetValueAt(directionIndex, (float)result.meanVelocity);
+    _meanVelocity.SetValueAt(directionIndex, result.meanVelocity);
     _endPointExcursion.SetValueAt(directionIndex, result.endExcursion * 100.0f);
     _maxPointExcursion.SetValueAt(directionIndex, result.maxExcursion * 100.0f);
     // Must follow the max-excursion update so that both excursion charts share the newest maximum.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using SolviraDevelopment.PlatformPackage.StaticVR;
 
 /// <summary>
@@ -22,7 +21,7 @@ public class ScalePlatformToZero : MonoBehaviour
 
     private void Awake()
     {
-        GetComponent<WaitingActionPopup>().actionOnHideAfterValidation = new UnityAction(DisplayPlacePatientPopup); // subscribe event
+        GetComponent<WaitingActionPopup>().actionOnHideAfterValidation = DisplayPlacePatientPopup; // subscribe event
     }
 
     private void Update()
