@@ -45,7 +45,6 @@ public class CirclePositioner : MonoBehaviour
 
     public void SetCirclePosition(Direction direction)
     {
-        float angle = GetAngle(direction);
         int directionsIdx = GetDirectionIdx(direction);
         GameObject circle = _circles[directionsIdx];
         circle.transform.localPosition = GetPosition(direction);

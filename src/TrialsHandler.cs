@@ -284,10 +284,9 @@ public class TrialsHandler : MonoBehaviour
 
             instance._graphPopup.datas = ConvertDatas(Instance._computer.GetBeforeObjectiveVelocityRecords(), Instance._computer.GetAfterObjectiveVelocityRecords());
             instance._graphPopup.SetHorizontalLine(Instance._computer.restMaxVelocity);
-            List<float> candidates = reactionTimeCandidates;
-            candidates.Reverse();
+            reactionTimeCandidates.Reverse();
             instance._graphPopup.ClearCandidates();
-            foreach (float timeCandidate in candidates)
+            foreach (float timeCandidate in reactionTimeCandidates)
             {
                 instance._graphPopup.AddCandidate(timeCandidate, true);
             }
