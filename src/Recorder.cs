@@ -11,7 +11,7 @@ public class Recorder : MonoBehaviour
     private bool _tracking;
 
     private List<LOS.Record> _records = new List<LOS.Record>();
-    private float _minDelayBetweenFrames = 1.0f / 30.0f;
+    private float _minDelayBetweenFrames = 1.0f / _maxRecordsPerSeconds;
     private const int _maxRecordsPerSeconds = 30;
 
     [Header("Display")]
